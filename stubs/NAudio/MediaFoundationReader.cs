@@ -81,13 +81,6 @@ namespace NAudio.Wave
             public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
             public override void SetLength(long value) => throw new NotSupportedException();
             public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
-
-            protected override void Dispose(bool disposing)
-            {
-                if (disposing)
-                    source.Dispose();
-                base.Dispose(disposing);
-            }
         }
     }
 }
