@@ -389,7 +389,7 @@ namespace TordaVan
 
             for (int i = 0; i < lines.Count; i++)
             {
-                if (lines[i].StartsWith(radioName, StringComparison.OrdinalIgnoreCase))
+                if (lines[i].Split(',')[0].Trim().Equals(radioName, StringComparison.OrdinalIgnoreCase))
                 {
 
                     lines.RemoveAt(i);

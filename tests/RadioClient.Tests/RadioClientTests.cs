@@ -108,18 +108,19 @@ public class RadioClientTests
     public void DeletingRemovesTheNamedStationOnly()
     {
         using var radio = new Radio();
-        File.WriteAllLines(radio.ListFile, new[] { "Jazz, http://radio.test/jazz.mp3, Red", "Rock, http://radio.test/rock.mp3, Blue" });
+        File.WriteAllLines(radio.ListFile, new[] { "Jazz Club, http://radio.test/club.mp3, Green", "Jazz, http://radio.test/jazz.mp3, Red", "Rock, http://radio.test/rock.mp3, Blue" });
         radio.WaitFor(Menu);
         radio.Type("B");
         radio.WaitFor("Entrez la Radio que vous voulez supprimer");
         radio.Type("Jazz\r");
         radio.WaitFor("La Radio à été correctement supprimée.");
-        Assert.Equal(new[] { "Rock, http://radio.test/rock.mp3, Blue" }, File.ReadAllLines(radio.ListFile));
+        Assert.Equal(new[] { "Jazz Club, http://radio.test/club.mp3, Green", "Rock, http://radio.test/rock.mp3, Blue" }, File.ReadAllLines(radio.ListFile));
         radio.Type("x");
         radio.WaitFor(Menu);
         radio.Type("B");
         radio.WaitFor("Entrez la Radio que vous voulez supprimer");
-        radio.Type("Pop\r");
+        radio.Type("\r");
         radio.WaitFor("Une erreur est survenue.");
+        Assert.Equal(2, File.ReadAllLines(radio.ListFile).Length);
     }
 }
