@@ -20,7 +20,7 @@ namespace TordaVan
         const string pathFile = @"C:\RadioClient\connexion.dp";
 
         public static bool statePerso;
-        public static int i;
+        public static int colorKeyNumber;
 
         #endregion
         private static void Main()
@@ -270,7 +270,7 @@ namespace TordaVan
 
             //display all console color before choice
 
-            i = 0;
+            colorKeyNumber = 0;
             DisplayColor("Black", ConsoleColor.Black);
             DisplayColor("White", ConsoleColor.White);
             DisplayColor("Dark Gray", ConsoleColor.DarkGray);
@@ -419,8 +419,8 @@ namespace TordaVan
         private static void DisplayColor(string colorName, ConsoleColor color)
         {
             Console.ForegroundColor = color;
-            Console.Write("■ - " + colorName + " [F" + i + "]\n");
-            i++;
+            Console.Write("■ - " + colorName + " [F" + colorKeyNumber + "]\n");
+            colorKeyNumber++;
         }
 
         private static void displayPersonalRadioList() // DIPLAY PERSONAL RADIOS 
